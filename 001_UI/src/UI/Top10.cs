@@ -1,0 +1,19 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace UI
+{
+    public class Top10 : MonoBehaviour 
+    {
+        public Text[] m_names;
+        public Text[] m_points;
+
+	    void Start ()
+        {
+        }
+
+        void Update()
+        {
+        }
+    }
+}
