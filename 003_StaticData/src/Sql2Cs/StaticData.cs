@@ -16,6 +16,9 @@ public class Variant<T> {
 	public Variant(T val) {
 		this.m_val = val;
 	}
+	public static implicit operator Variant<T>(T val) {
+		return new Variant<T>(val);
+	}
 }
 
 public class Id : Variant<long> {	

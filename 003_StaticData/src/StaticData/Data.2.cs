@@ -28,6 +28,25 @@ namespace StaticData {
 /// One row per table entry; each field is wrapped in a Variant so its value can be replaced in
 /// place without swapping the row object.
 /// </summary>
+public class account {
+}
+
+public class bullet {
+	public Variant<int> id;
+	public Variant<string> name;
+	public Variant<int> bullet_type_id;
+	public Variant<float> speed;
+	public Variant<float> explosion_radius;
+	public Variant<int> power;
+	public Variant<float> life_time;
+	public Variant<int> interactor_id;
+}
+
+public class bullet_type {
+	public Variant<int> id;
+	public Variant<string> name;
+}
+
 public class interactor {
 	public Variant<int> id;
 	public Variant<string> name;
