@@ -1,10 +1,7 @@
-using MMO.Common.Modules;
 using UnityEngine;
 using MMO.Client.Unity.Operations;
 using MMO.Common;
-using ixroto;
 using StaticData;
-using MMO.Common.Content;
 
 namespace MMO.Client.Unity.Weapon
 {

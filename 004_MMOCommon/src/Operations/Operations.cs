@@ -305,7 +305,7 @@ namespace MMO.Common.Operations
         }
     }
 
-    public class Cl2Sv_CheatsDetected : Operation
+    public class CheatsDetected : Operation
     {
         public override EType Type { get { return EType.CL2SV_CHEATS_DETECTED; } }
 

@@ -239,7 +239,7 @@ namespace Server
                     case EType.TRY_ATTACK: response = OnAttack(a, ParamTable.FromTable<TryAttack.Request>(p)); break;
                     case EType.TRY_CREATE_EXPLOSION: response = OnExplosion(a, ParamTable.FromTable<TryCreateExplosion.Request>(p)); break;
                     case EType.TRY_PICK_UP: response = OnPickUp(a, ParamTable.FromTable<TryPickUp.Request>(p)); break;
-                    case EType.CL2SV_CHEATS_DETECTED: response = OnCheats(a, ParamTable.FromTable<Cl2Sv_CheatsDetected.Request>(p)); break;
+                    case EType.CL2SV_CHEATS_DETECTED: response = OnCheats(a, ParamTable.FromTable<CheatsDetected.Request>(p)); break;
                 }
             }
             if (response == null)
@@ -530,11 +530,11 @@ namespace Server
             return res;
         }
 
-        Cl2Sv_CheatsDetected.Response OnCheats(Item a, Cl2Sv_CheatsDetected.Request req)
+        CheatsDetected.Response OnCheats(Item a, CheatsDetected.Request req)
         {
             Console.WriteLine("cheat " + (ECheatType)req.m_cheatType + " reported by " + a.m_id + " on " + req.m_itemId
                 + " at " + req.m_fPosX + ", " + req.m_fPosY + ", " + req.m_fPosZ);
-            return new Cl2Sv_CheatsDetected.Response();
+            return new CheatsDetected.Response();
         }
 
         //------------------------------ tick
