@@ -37,6 +37,12 @@ namespace Reseption
             get { return m_rc.ConnectState; }
         }
 
+        public SalesInfo SalesInfo
+        {
+            get { return m_rc.SalesInfo; }
+            set { m_rc.SalesInfo = value; }
+        }
+
         public Rc Rc
         {
             get { return m_rc; }

@@ -2,7 +2,6 @@ using UnityEngine;
 using UI;
 using MMO.Client.Unity.Operations;
 using UnityEngine.UI;
-using MMO.Client.Unity.Utils;
 using Utils;
 
 

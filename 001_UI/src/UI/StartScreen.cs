@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
-using Reseption;
 using MMO.Client.Unity;
 using MMO.Client.Unity.Reseption;
 using MMO.Client.Unity.Operations;

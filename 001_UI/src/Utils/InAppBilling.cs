@@ -16,11 +16,12 @@ namespace Utils
         public Action<InAppTransaction> OnTransactionComplite;
         public Action<bool> OnInitComplite;
 
+        static InAppBilling s_instance;
         public static InAppBilling Instance
         {
             get
             {
-                return new InAppBilling();
+                return s_instance ?? (s_instance = new InAppBilling());
             }
         }
 
