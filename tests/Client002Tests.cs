@@ -139,8 +139,11 @@ public class Client002Tests : IDisposable
         Ops.Cl2Rc_StartRevardedAds.SendRequest(rc, (h, r) => start = (Ops.Cl2Rc_StartRevardedAds.Handler)h);
         Assert.True(Pump(() => start != null));
         Assert.True(start.Response.m_bSuccess);
-        Ops.Cl2Rc_FinishRevardedAds.SendRequest(rc, start.Response.m_token);
-        Assert.True(Pump(() => rc.Golds > 900));
+        Ops.Cl2Rc_FinishRevardedAds.Handler finish = null;
+        Ops.Cl2Rc_FinishRevardedAds.SendRequest(rc, start.Response.m_token, (h, r) => finish = (Ops.Cl2Rc_FinishRevardedAds.Handler)h);
+        Assert.True(Pump(() => finish != null));
+        Assert.True(finish.Response.m_iGolds > 900);
+        Assert.Equal(900, rc.Golds);
 
         string strHost = null;
         rc.OnRequestJoinGame = (host, level) => strHost = host;

@@ -20,6 +20,8 @@ namespace MMO.Client.Unity
         Peer m_peer;
         Dictionary<string, Item> m_items = new Dictionary<string, Item>();
         Dictionary<int, SceneObjectWrapper> m_sceneObjects = new Dictionary<int, SceneObjectWrapper>();
+        List<Item> m_newItems = new List<Item>();
+        HashSet<Item> m_hiddenNew = new HashSet<Item>();
 
         public GameStates.GameState State
         {
@@ -75,6 +77,20 @@ namespace MMO.Client.Unity
 
         public void OnUpdate()
         {
+            // A new item's view starts on the first frame it is shown (ForeignPlayer makes its label
+            // then), so the item's full property set reaches it on the update after that.
+            foreach (Item item in m_newItems.ToArray())
+            {
+                if (Find(item.Id) != item || !m_hiddenNew.Contains(item))
+                {
+                    m_newItems.Remove(item);
+                    m_hiddenNew.Remove(item);
+                    if (Find(item.Id) == item && item.SetProperty != null)
+                    {
+                        item.SetProperty(item);
+                    }
+                }
+            }
             if (m_peer != null)
             {
                 m_peer.Service();
@@ -256,10 +272,7 @@ namespace MMO.Client.Unity
             {
                 m_listener.OnSpawnLocalPlayer(this, item, "Player_Module", item.Position);
             }
-            if (item.SetProperty != null)
-            {
-                item.SetProperty(item);
-            }
+            m_newItems.Add(item);
         }
 
         private void OnEvent_ItemRemoved(ItemRemoved data)
@@ -351,6 +364,17 @@ namespace MMO.Client.Unity
         private void OnEvent_ItemVisibility(ItemVisibility data)
         {
             Item item = Find(data.m_itemId);
+            if (item != null && m_newItems.Contains(item))
+            {
+                if (data.m_bVisible)
+                {
+                    m_hiddenNew.Remove(item);
+                }
+                else
+                {
+                    m_hiddenNew.Add(item);
+                }
+            }
             if (item != null && item.VisibilityChanged != null)
             {
                 item.VisibilityChanged(item, data.m_bVisible);

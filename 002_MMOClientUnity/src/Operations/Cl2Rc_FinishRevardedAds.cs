@@ -5,8 +5,8 @@ using System;
 namespace MMO.Client.Unity.Operations
 {
     /// <summary>
-    /// Hands the rewarded-video token back; on success the account's gold becomes the server's new
-    /// total.
+    /// Hands the rewarded-video token back; on success Response.m_iGolds is the server's new total,
+    /// which the gift (Game.Gift, RewardDlg) moves into the account when it is opened.
     /// </summary>
     public class Cl2Rc_FinishRevardedAds : MMO.Common.Operations.Cl2Rc_FinishRevardedAds
     {
@@ -26,8 +26,6 @@ namespace MMO.Client.Unity.Operations
                 {
                     return EOpRet.LOGIC_FAILED;
                 }
-                m_rc.Golds = Response.m_iGolds;
-
                 return EOpRet.LOGIC_RET_SUCCESS;
             }
         }

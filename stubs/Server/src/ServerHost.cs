@@ -180,13 +180,6 @@ namespace Server
                 e.Cancel = true;
                 quit.Set();
             };
-            new Thread(() =>
-            {
-                while (Console.In.ReadLine() != null)
-                {
-                }
-                quit.Set();
-            }) { IsBackground = true }.Start();
             quit.WaitOne();
             host.Stop();
             return 0;
