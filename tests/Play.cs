@@ -51,6 +51,9 @@ public static class Play
         s_server = new ServerHost(options);
         s_server.Start();
         Environment.SetEnvironmentVariable("STANDIN_PORTS", "5040:" + s_server.ReceptionPort + ",80:" + s_server.WebPort);
+        // Other tests build their own Rc, which takes over Rc.Instance; the battle takes its token there.
+        MMO.Client.Unity.Reseption.Rc.Instance = RcClient.Instance.Rc;
+        PlayerPrefs.SetInt("selected", 2);
         Example.Start.Setup();
         Example.Start.Frames(0.3f);
     }

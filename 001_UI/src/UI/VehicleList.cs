@@ -216,7 +216,8 @@ namespace UI
         /// </summary>
         void OnTransactionComplite(InAppTransaction transaction)
         {
-            if (transaction.success)
+            // Only a purchase of the current card's product buys it (a gold pack is not a vehicle).
+            if (transaction.success && m_currentSelected != null && transaction.productId == m_currentSelected.Record.store_id.Value)
             {
                 m_processingScreen.gameObject.SetActive(true);
                 VehicleListElement element = m_currentSelected;
@@ -229,9 +230,9 @@ namespace UI
                             TryBuyVehicle.Handler h = handler as TryBuyVehicle.Handler;
                             if (h.Response.m_bSuccess)
                             {
-                                // Uses m_currentSelected when the reply arrives. Update does not
-                                // change it while the processing screen is visible.
-                                m_currentSelected.IsActive = true;
+                                // The card this purchase was for: replies to replayed purchases
+                                // arrive after the current card has moved on.
+                                element.IsActive = true;
                             }
                             m_processingScreen.gameObject.SetActive(false);
                         });
