@@ -30,6 +30,7 @@ public class Opponent : IPhotonPeerListener
 
     void Connect(string strAddress, string strApp)
     {
+        m_bConnected = false;
         m_peer = new PhotonPeer(this, ConnectionProtocol.Udp);
         m_peer.Connect(strAddress, strApp);
         Play.Until(() => { Service(); return m_bConnected; });
