@@ -298,7 +298,7 @@ namespace Server
             a.m_props[P.Team] = a.m_iTeam;
             a.m_props[P.Hp] = AVATAR_HP;
             a.m_props[P.HpMax] = AVATAR_HP;
-            a.m_props[P.MoveSpeed] = 100;
+            a.m_props[P.MoveSpeed] = (int)SPEED;
             a.m_props[P.DamageMult] = 100;
             a.m_props[P.Kills] = 0;
             a.m_props[P.Deaths] = 0;
@@ -441,7 +441,7 @@ namespace Server
             ApplyEffects(a);
         }
 
-        // Speed +power*10 %, damage +power %, a shield blocks damage while its interactor lasts.
+        // move_speed is units per second (SPEED, +power*10 %), damage_mult a percent (+power); a shield blocks damage while its interactor lasts.
         void ApplyEffects(Item a)
         {
             int iSpeed = 100, iDamage = 100;
@@ -455,7 +455,7 @@ namespace Server
                     case EInteractorTypes.SHIELD: a.m_bShield = true; break;
                 }
             }
-            SetProp(a, P.MoveSpeed, iSpeed);
+            SetProp(a, P.MoveSpeed, (int)SPEED * iSpeed / 100);
             SetProp(a, P.DamageMult, iDamage);
         }
 
@@ -556,7 +556,7 @@ namespace Server
                 {
                     float dx = a.m_target[0] - a.m_pos[0], dy = a.m_target[1] - a.m_pos[1], dz = a.m_target[2] - a.m_pos[2];
                     float fDist = (float)Math.Sqrt(dx * dx + dy * dy + dz * dz);
-                    float fStep = SPEED * a.Int(P.MoveSpeed) / 100 * TICK;
+                    float fStep = a.Int(P.MoveSpeed) * TICK;
                     if (fStep >= fDist)
                     {
                         a.m_pos = Pos(a.m_target);
