@@ -111,6 +111,12 @@ public class BattleJobTests
         Assert.True(Play.Until(() => Math.Abs(Z(o, Me.Item.Id) - Me.transform.position.z) < 1 && Math.Abs(Avatar.Position.z - Z(o, Me.Item.Id)) < 0.1f));
         ForeignPlayer other = Near(o, 4, 0);
         Assert.True(Play.Until(() => Vector3.Distance(other.transform.position, new Vector3(4, 0, 0)) < 0.6f));
+        // A stick that does not return, merely hovered, lets go with no button down.
+        var move = Host.Find("move").GetComponent<Utils.Joystick.Joystick>();
+        move.m_bReturn = false;
+        move.OnPointerEnter(new UnityEngine.EventSystems.PointerEventData { position = new Vector2(200, 300) });
+        Play.Wait(0.1f);
+        Assert.False(move.IsUsing);
     }
 
     [Fact]
@@ -166,10 +172,19 @@ public class BattleJobTests
         Alt();
         Assert.True(Play.Until(() => Play.Shown("damage_mult(Clone)") && Cannon(Me).localScale == new Vector3(1.5f, 1.5f, 1.5f)));
         Assert.Equal(0, Avatar.AltWeapon.CurrBulletsCount);
+        // Another tank's multiplier, on before it comes into sight, scales its cannon as it is built.
+        var o = Opponent.Enter(22);
+        Assert.True(o.Call<Ops.TryAttack.Response>(Ops.EType.TRY_ATTACK, new Ops.TryAttack.Request { m_itemId = o.m_avatarId, m_iWeaponId = (int)Me.Item.Property["alt_weapon"] }).m_bSuccess);
+        Assert.Equal(new Vector3(1.5f, 1.5f, 1.5f), Cannon(Near(o, 0, 10)).localScale);
 
         Battle(17);
         Alt();
         Assert.True(Play.Until(() => Play.Shown("speed(Clone)") && Me.MoveSpeed == 15));
+        // The full property set, with the team in it, keeps that speed.
+        Me.Item.PropertyRevision = -1;
+        MMO.Client.Unity.Operations.GetProperties.SendRequest(Core.Game.Instance.NetGame, Me.Item);
+        Assert.True(Play.Until(() => Me.Item.PropertyRevision >= 0, 3));
+        Assert.Equal(15, Me.MoveSpeed);
         Stick("move 200 300", 1);
         Assert.True(Me.transform.position.z > -27);
     }

@@ -66,7 +66,13 @@ public class Opponent : IPhotonPeerListener
     {
         var o = new Opponent();
         o.Connect("127.0.0.1:" + Play.Server.ReceptionPort, "MMOReseption");
-        var login = o.Call<Login.Response>(EType.LOGIN, new Login.Request { m_strLogin = Play.NewLogin(), m_loginFrom = (byte)Login.ELoginFrom.GC, m_bCreateIfNotFund = true });
+        string strLogin = Play.NewLogin();
+        var login = o.Call<Login.Response>(EType.LOGIN, new Login.Request { m_strLogin = strLogin, m_loginFrom = (byte)Login.ELoginFrom.GC, m_bCreateIfNotFund = true });
+        if (iVehicleId != 2)
+        {
+            // The store order a paid purchase sends.
+            o.Call<TryBuyVehicle.Response>(EType.TRY_BUY_VEHICLE, new TryBuyVehicle.Request { m_iVehicleId = iVehicleId, m_strOrder = "order-" + strLogin, m_strTransaction = "paid" });
+        }
         o.Call<GameRequest.Response>(EType.GAME_REQUEST, new GameRequest.Request { m_iVehicleId = iVehicleId });
         o.m_peer.Disconnect();
         o.Connect("127.0.0.1:" + Play.Server.GamePort, "MMO");

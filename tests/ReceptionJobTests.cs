@@ -94,7 +94,13 @@ public class ReceptionJobTests
         Assert.Equal(0, rc.Xp);
         Assert.Equal(2, Assert.Single(rc.Items).vehicle_id.Value);
         Assert.Equal(login, PlayerPrefs.GetString("login_v2"));
-        Assert.Equal("secret1", PlayerPrefs.GetString("password_v2"));
+        Assert.Equal(MMO.Common.Utils.String.Hash("secret1"), PlayerPrefs.GetString("password_v3"));
+        // The saved login and password log in again from the start.
+        RcClient.Instance.Disconnect();
+        Assert.True(Play.Until(() => Play.Shown("StartScreen")));
+        Play.Do("click OnPressShowLoginFromPassword");
+        Play.Do("click OnPressLoginFromPassword");
+        Assert.True(Play.Until(() => Play.Scene == "SelectCharacter"));
     }
 
     [Fact]

@@ -84,10 +84,18 @@ public class RulesJobTests
         Begin(s => s.BaseHp = 100);
         Opponent foe = Opponent.Enter();
         Play.Register();
+        // A mark that starts before the battle's rules exist waits for them.
+        var late = new GameObject("LateMark");
+        UnityEngine.Object.DontDestroyOnLoad(late);
+        var mark = late.AddComponent<TeamVisibleChange>();
+        mark.m_iTeamId = 1;
+        mark.m_bVisibleIfFriend = true;
         Play.EnterBattle();
         var rules = (DestroyBase)Game.Instance.Rules;
         Assert.Equal(2, rules.LocalPlayer.Item.Team);
         Assert.True(Play.Shown("OwnBaseMark2") && !Play.Shown("OwnBaseMark1"));
+        Assert.False(late.activeSelf);
+        UnityEngine.Object.Destroy(late);
         Assert.Equal(2, rules.MiniMap.Team);
         Assert.True(foe.Hit(Weapon(foe), 0, 60));
         Assert.True(Play.Until(() => rules.m_blueFlagHpView.fillAmount < 1));
@@ -133,6 +141,11 @@ public class RulesJobTests
         Assert.True(Play.Shown("m_teamListStates1") && !Play.Shown("m_teamListStates"));
         Play.Wait(0.2f);
         Assert.InRange(list.m_group.alpha, 0.15f, 0.9f);
+        Assert.True(Play.Until(() => !Play.Shown("m_teamListDlg"), 3));
+        // Closed again while it still fades in: the fade out alone runs, and ends.
+        Play.Do("click OnShowCommandsInfoDlg");
+        Play.Wait(0.2f);
+        Play.Do("click OnShowCommandsInfoDlg");
         Assert.True(Play.Until(() => !Play.Shown("m_teamListDlg"), 3));
         Play.Do("click OnShowCommandsInfoDlg");
         Play.Wait(0.2f);
@@ -228,6 +241,13 @@ public class RulesJobTests
         }
         Assert.InRange(iRendered, 2, 10);
         Assert.InRange((pickup.localRotation.eulerAngles.y - y0 + 360) % 360, 45, 135);
+        // Spun on x, it turns on past 90 degrees.
+        var spin = pickup.GetComponent<Utils.ConstRotation>();
+        spin.xangle = 90;
+        spin.yangle = 0;
+        pickup.localRotation = Quaternion.identity;
+        Play.Wait(1.5f);
+        Assert.True(pickup.forward.z < -0.5f);
 
         var ps = Factory.Instance.SpawnEffect(((GameObject)Resources.Load("CFX_Explosion")).transform, Vector3.zero, Quaternion.identity, 30).GetComponent<ParticleSystem>();
         ps.duration = 0.3f;
@@ -239,6 +259,12 @@ public class RulesJobTests
         Assert.True(Play.Until(() => RenderSettings.ambientGroundColor.r == 0, 3));
         Game.Instance.NetGame.Avatar.RequestMove(Vector3.zero, Vector3.zero);
         Assert.True(Play.Until(() => RenderSettings.ambientGroundColor.r == 1, 8));
+        // Switched off and on inside the area, it still gives the first colour back on leaving.
+        GameObject area = Host.Find("LightingArea");
+        area.SetActive(false);
+        area.SetActive(true);
+        Game.Instance.NetGame.Avatar.RequestMove(new Vector3(0, 0, -40), Vector3.zero);
+        Assert.True(Play.Until(() => RenderSettings.ambientGroundColor.r == 0, 10));
 
         var layers = new Utils.LayersInfo();
         Utils.Layers.CollectLayersInfo(tank, layers);

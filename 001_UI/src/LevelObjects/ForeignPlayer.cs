@@ -284,7 +284,7 @@ namespace LevelObjects
                 int? spd = Item.Property["move_speed"] as int?;
                 MoveSpeed = spd.Value;
             }
-            else if (item.Property.ContainsKey("damage_mult"))
+            if (item.Property.ContainsKey("damage_mult"))
             {
                 int? dmg = Item.Property["damage_mult"] as int?;
                 DamageMult = dmg.Value / 100f;

@@ -16,14 +16,16 @@ namespace LevelObjects
 
         void OnEnable()
         {
-            // Captured on enable, so a colour still fading from another area may be kept as the
-            // baseline.
-            m_startColor = RenderSettings.ambientGroundColor;
+            // Captured on enable unless this area's colour is on, so a colour still fading from
+            // another area may be kept as the baseline.
+            if (!m_bActive)
+                m_startColor = RenderSettings.ambientGroundColor;
             StartCoroutine(CheckDist());
         }
 
         void OnDisable()
         {
+            StopAllCoroutines();
         }
 
         System.Collections.IEnumerator FillNewColor(Color c, bool bActive)

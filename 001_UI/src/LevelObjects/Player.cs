@@ -156,9 +156,8 @@ namespace LevelObjects
         }
 
         /// <summary>
-        /// Handles the full property set. Team, move_speed and damage_mult are checked as an
-        /// else-if chain, so when "team" is present the speed and damage values in the same set are
-        /// not applied.
+        /// Handles the full property set: team, move_speed and damage_mult are each applied when
+        /// present.
         /// </summary>
         private void Item_SetProperty(Item item)
         {
@@ -187,12 +186,12 @@ namespace LevelObjects
             {
                 Item_PropertyChanged(item, "team", item.Property["team"]);
             }
-            else if (item.Property.ContainsKey("move_speed"))
+            if (item.Property.ContainsKey("move_speed"))
             {
                 int? iMoveSpeedMult = Item.Property["move_speed"] as int?;
                 MoveSpeed = iMoveSpeedMult.Value;
             }
-            else if (item.Property.ContainsKey("damage_mult"))
+            if (item.Property.ContainsKey("damage_mult"))
             {
                 int? iDamageMult = Item.Property["damage_mult"] as int?;
                 DamageMult = (float)iDamageMult.Value / 100;
@@ -205,6 +204,8 @@ namespace LevelObjects
         {
             transform.position = item.Position;
             transform.rotation = Quaternion.Euler(0, item.Rotation, 0);
+            m_vTargetPos = transform.position;
+            m_vPosMistake = Vector3.zero;
         }
 
         private void Item_Moved(Item item)

@@ -19,7 +19,7 @@ namespace Rules
             while (true)
             {
                 // Waits frame by frame until the rules exist, then subscribes once.
-                if (Game.Instance.Rules == null)
+                while (Game.Instance.Rules == null)
                 {
                     yield return null;
                 }

@@ -112,7 +112,7 @@ namespace UI
 		
 		public void OpBuyVehicleResult(MMO.Common.IOperationHandler handler, MMO.Common.EOpRet retCode)
 		{
-            // Set before the result is checked, so the shuffle ends on failure too.
+            // Ends the shuffle; a failure stops it and resets the dialog below.
             m_state = EState.MIXED_SUCCESS;
 
 			TryBuyVehicle.Handler h = (handler as TryBuyVehicle.Handler);
@@ -126,6 +126,7 @@ namespace UI
 			else
 			{
 				// On failure the dialog resets to START so the player can try again.
+				StopAllCoroutines();
 				this.OnEnable();
 			}
 		}

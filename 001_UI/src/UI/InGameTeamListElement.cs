@@ -36,12 +36,12 @@ namespace UI
             if(Core.Game.Instance.Rules != null)
             {
                 Core.Game.Instance.Rules.onChangeLocalPlayerTeam -= OnLocalPlayerChangeTeam;
+            }
 
-                if (m_item != null)
-                {
-                    m_item.OnDestroy -= OnItemDestroy;
-                    m_item.PropertyChanged -= OnPropChanged;
-                }
+            if (m_item != null)
+            {
+                m_item.OnDestroy -= OnItemDestroy;
+                m_item.PropertyChanged -= OnPropChanged;
             }
         }
 

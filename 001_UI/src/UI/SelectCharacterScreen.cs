@@ -231,7 +231,7 @@ namespace UI
 			
 			int lowerXp = StaticDb.Instance.levelup[iLevelId].xp.Value;
 			
-			// At the top level upper equals lower, so the fill divides by zero.
+			// At the top level upper equals lower, and the bar shows full.
 			int upperXp = StaticDb.Instance.levelup[iLevelId].xp.Value;
 			StaticData.levelup lup;
 			if (StaticDb.Instance.levelup.TryGetValue(iLevelId + 1, out lup))
@@ -244,14 +244,14 @@ namespace UI
 			curXp = curXp >= upperXp ? upperXp : curXp;
 			
 			m_xpValue.text = curXp.ToString() + " / " + upperXp.ToString();
-			m_xpFill.fillAmount = (float)(curXp - lowerXp) / (float)(upperXp - lowerXp);
+			m_xpFill.fillAmount = upperXp > lowerXp ? (float)(curXp - lowerXp) / (float)(upperXp - lowerXp) : 1f;
 			m_levelName.text = StaticDb.Instance.levelup[iLevelId].name.Value;
 		}
 
         private void Rc_OnStartRevardedAds(MMO.Common.IOperationHandler handler, MMO.Common.EOpRet ret)
         {
             // This callback can arrive after the screen has been destroyed.
-            if (gameObject == null)
+            if (this == null)
                 return;
 
             Cl2Rc_StartRevardedAds.Handler h = handler as Cl2Rc_StartRevardedAds.Handler;

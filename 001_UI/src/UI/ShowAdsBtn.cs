@@ -14,6 +14,7 @@ namespace UI
     public class ShowAdsBtn : MonoBehaviour
     {
         public Sprite m_animSprite;
+        private Sprite m_defSprite = null;
         public string Token { get; set; }
 
         void Start()
@@ -36,7 +37,10 @@ namespace UI
         private IEnumerator AnimateBtn()
         {
             Image im = GetComponent<Image>();
-            Sprite def = im.sprite;
+            // The look before the first blink, kept so an enable during the blink keeps it.
+            if (m_defSprite == null)
+                m_defSprite = im.sprite;
+            Sprite def = m_defSprite;
 
             while (true)
             {
@@ -52,13 +56,10 @@ namespace UI
 
         private bool m_bPressed = false;
         /// <summary>
-        /// The finish request goes to the server before the video is shown, whatever the video's
-        /// result.
+        /// The finish request goes to the server once the video has been watched to the end.
         /// </summary>
         public void OnAddWatchRevardedVideo()
         {
-            Cl2Rc_FinishRevardedAds.SendRequest(MMO.Client.Unity.Reseption.RcClient.Instance.Rc, Token, Rc_OnFinishRevardedAds);
-
             if (UnityEngine.Advertisements.Advertisement.isSupported)
             {
                 if (UnityEngine.Advertisements.Advertisement.IsReady("rewardedVideo"))
@@ -66,9 +67,10 @@ namespace UI
                     UnityEngine.Advertisements.ShowOptions opts = new UnityEngine.Advertisements.ShowOptions();
                     opts.resultCallback = delegate(UnityEngine.Advertisements.ShowResult sr)
                     {
-                        // Only a fully watched video hides the button here.
+                        // Only a fully watched video is reported and hides the button here.
                         if (sr == UnityEngine.Advertisements.ShowResult.Finished)
                         {
+                            Cl2Rc_FinishRevardedAds.SendRequest(MMO.Client.Unity.Reseption.RcClient.Instance.Rc, Token, Rc_OnFinishRevardedAds);
                             this.gameObject.SetActive(false);
                         }
                     };

@@ -159,7 +159,8 @@ namespace UI
         {
             m_eLoginFrom = MMO.Common.Operations.Login.ELoginFrom.Passw;
             m_strLogin = m_login.text;
-            m_strPassword = String.Hash(m_password.text);
+            // The field holds the saved hash until the player types a password.
+            m_strPassword = m_password.text == PlayerPrefs.GetString("password_v3") ? m_password.text : String.Hash(m_password.text);
             ChangeState(ELoginState.TO_RC);
             if (RcClient.Instance.ConnectState != ERcConnectState.CONNECTED)
                 RcClient.Instance.Connect();
@@ -248,7 +249,7 @@ namespace UI
                 m_errorPg.gameObject.SetActive(true);
 
             m_login.text = PlayerPrefs.GetString("login_v2", string.Empty);
-            m_password.text = PlayerPrefs.GetString("password_v2", string.Empty);
+            m_password.text = PlayerPrefs.GetString("password_v3", string.Empty);
 
             m_loginFauled.gameObject.SetActive(false);
             RcClient.Instance.OnChangeConnectState += RcClient_OnChangeConnectState;
@@ -275,7 +276,7 @@ namespace UI
             WWW www = new WWW("http://203.0.113.10/rest/10/version");
             while (!www.isDone)
                 yield return www;
-            if (MMO.Common.Operations.Login.PROTOCOL_ID != www.text)
+            if (string.IsNullOrEmpty(www.error) && MMO.Common.Operations.Login.PROTOCOL_ID != www.text)
                 m_loginFauled.gameObject.SetActive(true);
             www.Dispose();
         }
@@ -384,8 +385,9 @@ namespace UI
                 m_loginFauled.gameObject.SetActive(false);
                 if(m_eLoginFrom == MMO.Common.Operations.Login.ELoginFrom.Passw || m_eLoginFrom == MMO.Common.Operations.Login.ELoginFrom.Registration)
                 {
-                    PlayerPrefs.SetString("login_v2", m_login.text);
-                    PlayerPrefs.SetString("password_v2", m_password.text);
+                    PlayerPrefs.SetString("login_v2", m_strLogin);
+                    PlayerPrefs.SetString("password_v3", m_strPassword);
+                    PlayerPrefs.DeleteKey("password_v2");
                     PlayerPrefs.Save();
                 }
 
@@ -404,6 +406,7 @@ namespace UI
             else
             {
                 Debug.Log("Login FAULED, code:" + retCode.ToString());
+                SetConnectingState(false);
                 if(h.Response.m_eLoginType == MMO.Common.Operations.ELoginType.LOGIN_OR_PASSWORD_INVALID)
                 {
                     if (m_eLoginFrom == MMO.Common.Operations.Login.ELoginFrom.Passw)

@@ -36,6 +36,7 @@ namespace UI
             {                
                 gameObject.SetActive(true);
             }
+            StopAllCoroutines();
             StartCoroutine(AnimateShow(bShow));
         }
 

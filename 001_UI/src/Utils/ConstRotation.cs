@@ -13,10 +13,9 @@ namespace Utils
 
         void Update()
         {
-            // Works through Euler angles, so the three axes are applied together rather than one
-            // after another.
-            var euler = transform.localRotation.eulerAngles;
-            transform.localRotation = Quaternion.Euler(euler.x + xangle * Time.deltaTime, euler.y + yangle * Time.deltaTime, euler.z + zangle * Time.deltaTime);
+            // This frame's turn is added to the rotation itself: Euler angles read back are
+            // normalized and would hold x near 90 degrees.
+            transform.localRotation = transform.localRotation * Quaternion.Euler(xangle * Time.deltaTime, yangle * Time.deltaTime, zangle * Time.deltaTime);
         }
     }
 }

@@ -206,6 +206,7 @@ namespace UnityEngine
         public static void SetInt(string key, int value) { Set(key, value.ToString(CultureInfo.InvariantCulture)); }
         public static void SetFloat(string key, float value) { Set(key, value.ToString("R", CultureInfo.InvariantCulture)); }
         public static void SetString(string key, string value) { Set(key, value ?? ""); }
+        public static void DeleteKey(string key) { Values().Remove(key); Save(); }
     }
 
     /// <summary>Gives what the host registered under the path, or null.</summary>

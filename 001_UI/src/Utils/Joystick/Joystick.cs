@@ -144,6 +144,10 @@ namespace Utils.Joystick
 
         public void Update()
         {
+            // A stick taken over on enter gets no release of its own: it ends once that pointer is up.
+            if (m_bLookUpPointer == true && (m_iPointerId == -1 ? Input.GetMouseButton(0) : System.Array.Exists(Input.touches, t => t.fingerId == m_iPointerId)) == false)
+                OnEndInteract();
+
             if (m_bDown == true)
             {
                 Vector3 pos = Vector3.zero;

@@ -56,7 +56,8 @@ namespace Utils.Joystick
 
         public override void OnPointerUp(PointerEventData eventData)
         {
-            m_bDown = false;
+            if (eventData.pointerId == m_iPointerId)
+                m_bDown = false;
         }
 
         protected override void Start()
@@ -84,9 +85,13 @@ namespace Utils.Joystick
                 {
                     val = Input.mousePosition;
                 }
-                else if (Input.touchCount > m_iPointerId)
+                else
                 {
-                    val = Input.touches[m_iPointerId].position;
+                    foreach (Touch t in Input.touches)
+                    {
+                        if (t.fingerId == m_iPointerId)
+                            val = t.position;
+                    }
                 }
                 // Z is the pressed flag; w = -1 marks the value as coming from a panel rather than
                 // a stick.
