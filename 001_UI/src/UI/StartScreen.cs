@@ -419,11 +419,9 @@ namespace UI
                         m_registrationForm.gameObject.SetActive(true);
                         m_errorEmail.gameObject.SetActive(true);
                     }
-                    SetConnectingState(false);
                 }
                 else if (h.Response.m_eLoginType == MMO.Common.Operations.ELoginType.VERSION_BAD)
                 {
-                    SetConnectingState(false);
                     m_loginFauled.gameObject.SetActive(true);
                 }
             }
